@@ -62,7 +62,6 @@ public static class Program
 					return "unknown command: " + word[0];
 				MethodInfo method = script.GetType().GetMethod(word[0], flags);
 				method.Invoke(script, method.GetParameters().Length == 1 ? new object[] { n } : null);
-				n = 1;
 				break;
 		}
 		Frames(word.Length > 0 && word[0] is "hold" or "touch" or "wait" ? n : 1);
