@@ -51,8 +51,7 @@ namespace UnityEngine
 		static void Each(string message)
 		{
 			foreach (MonoBehaviour script in Scripts().Where(s => s.started && s.enabled && s.gameObject.activeInHierarchy))
-				if (scene.Contains(script.gameObject))
-					Send(script, message);
+				Send(script, message);
 		}
 
 		// One frame of the player loop, 0.02 s of scaled time.
@@ -77,8 +76,7 @@ namespace UnityEngine
 			foreach (var r in routines.Where(r => r.at <= Time.time).ToList())
 			{
 				routines.Remove(r);
-				if (scene.Contains(r.owner.gameObject))
-					Step(r.owner, r.routine);
+				Step(r.owner, r.routine);
 			}
 			Each("LateUpdate");
 			lastKeys = new HashSet<KeyCode>(keys);
@@ -200,7 +198,7 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public readonly Transform transform;
 		internal List<Component> components = new List<Component>();
-		public bool activeSelf { get; private set; } = true;
+		internal bool activeSelf = true;
 
 		public GameObject(string name)
 		{
@@ -256,7 +254,7 @@ namespace UnityEngine
 
 	public class WaitForSeconds
 	{
-		public readonly float seconds;
+		internal readonly float seconds;
 		public WaitForSeconds(float seconds) => this.seconds = seconds;
 	}
 
@@ -265,7 +263,7 @@ namespace UnityEngine
 	{
 		internal List<Transform> children = new List<Transform>();
 		Transform _parent;
-		public Vector3 localPosition;
+		internal Vector3 localPosition;
 		public Quaternion rotation;
 
 		public Transform parent

@@ -87,12 +87,11 @@ namespace UnityEngine
 
 	public enum ForceMode { Impulse }
 
-	// Holds a velocity; no gravity and no motion of its own.
+	// Holds a velocity; no gravity and no motion of its own. Its mass is 1.
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity;
-		public float mass = 1;
-		public void AddForce(Vector3 force, ForceMode mode) => velocity += force * (1 / mass);
+		public void AddForce(Vector3 force, ForceMode mode) => velocity += force;
 	}
 
 	public class BoxCollider : Component
