@@ -28,25 +28,25 @@ public class MapGenerator : MonoBehaviour
 	{
 		if (PlayerPrefs.GetInt("currmap") == 0)
 		{
-			GameObject block = Instantiate(block_Jungle[Random.Range(0, block_Jungle.Length - 1)] as GameObject, new Vector3(spawnPoint.x, spawnPoint.y, spawnPoint.z + 20), Quaternion.Euler(270, -90, 0));//создаем сегменты уровня
+			GameObject block = Instantiate(block_Jungle[Random.Range(0, block_Jungle.Length)] as GameObject, new Vector3(spawnPoint.x, spawnPoint.y, spawnPoint.z + 20), Quaternion.Euler(270, -90, 0));//создаем сегменты уровня
 																																																													//size z = 20
 			spawnPoint = new Vector3(block.transform.GetChild(3).position.x, block.transform.GetChild(3).position.y, block.transform.GetChild(3).position.z);//Переносим стартованую точку вперед
 		}
 		if (PlayerPrefs.GetInt("currmap") == 3)
 		{
-			GameObject block = Instantiate(block_Winter[Random.Range(0, block_Winter.Length - 1)] as GameObject, new Vector3(spawnPoint.x, spawnPoint.y, spawnPoint.z + 20), Quaternion.Euler(270, -90, 0));//создаем сегменты уровня
+			GameObject block = Instantiate(block_Winter[Random.Range(0, block_Winter.Length)] as GameObject, new Vector3(spawnPoint.x, spawnPoint.y, spawnPoint.z + 20), Quaternion.Euler(270, -90, 0));//создаем сегменты уровня
 																																																													//size z = 20
 			spawnPoint = new Vector3(block.transform.GetChild(3).position.x, block.transform.GetChild(3).position.y, block.transform.GetChild(3).position.z);//Переносим стартованую точку вперед
 		}
 		if (PlayerPrefs.GetInt("currmap") == 1)
 		{
-			GameObject block = Instantiate(block_Desert[Random.Range(0, block_Desert.Length - 1)] as GameObject, new Vector3(spawnPoint.x, spawnPoint.y, spawnPoint.z + 20), Quaternion.Euler(270, -90, 0));//создаем сегменты уровня
+			GameObject block = Instantiate(block_Desert[Random.Range(0, block_Desert.Length)] as GameObject, new Vector3(spawnPoint.x, spawnPoint.y, spawnPoint.z + 20), Quaternion.Euler(270, -90, 0));//создаем сегменты уровня
 																																																												//size z = 20
 			spawnPoint = new Vector3(block.transform.GetChild(3).position.x, block.transform.GetChild(3).position.y, block.transform.GetChild(3).position.z);//Переносим стартованую точку вперед
 		}
 		if (PlayerPrefs.GetInt("currmap") == 2)
 		{
-			GameObject block = Instantiate(block_Grass[Random.Range(0, block_Grass.Length - 1)] as GameObject, new Vector3(spawnPoint.x, spawnPoint.y, spawnPoint.z + 20), Quaternion.Euler(270, -90, 0));//создаем сегменты уровня
+			GameObject block = Instantiate(block_Grass[Random.Range(0, block_Grass.Length)] as GameObject, new Vector3(spawnPoint.x, spawnPoint.y, spawnPoint.z + 20), Quaternion.Euler(270, -90, 0));//создаем сегменты уровня
 																																																												//size z = 20
 			spawnPoint = new Vector3(block.transform.GetChild(3).position.x, block.transform.GetChild(3).position.y, block.transform.GetChild(3).position.z);//Переносим стартованую точку вперед
 		}
@@ -59,11 +59,11 @@ public class MapGenerator : MonoBehaviour
 			{
 				if (Random.Range(0, 2) == 0)
 				{
-					Instantiate(botsCar[Random.Range(0, botsCar.Length - 1)], new Vector3(line[Random.Range(0, 2)], 0, player.position.z + Random.Range(100f, 200f)), Quaternion.Euler(0, 0, 0));
+					Instantiate(botsCar[Random.Range(0, botsCar.Length)], new Vector3(line[Random.Range(0, 2)], 0, player.position.z + Random.Range(100f, 200f)), Quaternion.Euler(0, 0, 0));
 				}
 				else
 				{
-					Instantiate(botsCar[Random.Range(0, botsCar.Length - 1)], new Vector3(line[Random.Range(2, 4)], 0, player.position.z + Random.Range(100f, 200f)), Quaternion.Euler(0, 180, 0));
+					Instantiate(botsCar[Random.Range(0, botsCar.Length)], new Vector3(line[Random.Range(2, 4)], 0, player.position.z + Random.Range(100f, 200f)), Quaternion.Euler(0, 180, 0));
 				}
 			}
 		}
@@ -74,11 +74,11 @@ public class MapGenerator : MonoBehaviour
 			{
 				if (Random.Range(0, 2) == 0)
 				{
-					Instantiate(botsCar[Random.Range(0, botsCar.Length - 1)], new Vector3(line[Random.Range(0, 2)], 0, player.position.z + Random.Range(100f, 200f)), Quaternion.Euler(0, 0, 0));
+					Instantiate(botsCar[Random.Range(0, botsCar.Length)], new Vector3(line[Random.Range(0, 2)], 0, player.position.z + Random.Range(100f, 200f)), Quaternion.Euler(0, 0, 0));
 				}
 				else
 				{
-					Instantiate(botsCar[Random.Range(0, botsCar.Length - 1)], new Vector3(line[Random.Range(2, 4)], 0, player.position.z + Random.Range(100f, 200f)), Quaternion.Euler(0, 0, 0));
+					Instantiate(botsCar[Random.Range(0, botsCar.Length)], new Vector3(line[Random.Range(2, 4)], 0, player.position.z + Random.Range(100f, 200f)), Quaternion.Euler(0, 0, 0));
 				}
 			}
 		}

@@ -155,6 +155,7 @@ public class MenuManager : MonoBehaviour
 			if (PlayerPrefs.GetInt("BoughtMap" + i) == 1)
 			{
 				lockers[i - 1].SetActive(false);
+				buyBtn[i - 1].SetActive(false);
 			}
 		}
 		//Аналогично

@@ -168,7 +168,7 @@ public class GameTests
 		Assert.False(Shown("buyBtn2"));
 		Assert.True(Shown("lockers2"));
 		Program.Start();
-		Assert.False(Shown("lockers2"));
+		Assert.False(Shown("lockers2") || Shown("buyBtn2"));
 	}
 
 	[Fact]
@@ -264,6 +264,18 @@ public class GameTests
 		GameObject[] bots = GameObject.FindGameObjectsWithTag("botcar");
 		Assert.NotEmpty(bots);
 		Assert.All(bots, b => Assert.InRange(b.transform.position.z, 120, z + 200));
+		// The last of several prefabs is chosen too
+		MapGenerator map = Object.FindObjectOfType<MapGenerator>();
+		map.block_Jungle = new[] { map.block_Desert[0], map.block_Jungle[0] };
+		map.botsCar = new[] { map.block_Desert[0], map.botsCar[0] };
+		int jungle = GameObject.FindGameObjectsWithTag("road").Count(b => b.name == "Jungle");
+		for (int i = 0; i < 40; i++)
+		{
+			map.Spawn();
+			map.CarSpawn();
+		}
+		Assert.True(GameObject.FindGameObjectsWithTag("road").Count(b => b.name == "Jungle") > jungle);
+		Assert.True(GameObject.FindGameObjectsWithTag("botcar").Length > bots.Length);
 	}
 
 	[Theory]
