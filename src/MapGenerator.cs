@@ -28,25 +28,25 @@ public class MapGenerator : MonoBehaviour
 	{
 		if (PlayerPrefs.GetInt("currmap") == 0)
 		{
-			GameObject block = Instantiate(block_Jungle[Random.Range(0, block_Jungle.Length)] as GameObject, new Vector3(spawnPoint.x, spawnPoint.y, spawnPoint.z + 20), Quaternion.Euler(270, -90, 0));//создаем сегменты уровня
+			GameObject block = Instantiate(block_Jungle[Random.Range(0, block_Jungle.Length)], new Vector3(spawnPoint.x, spawnPoint.y, spawnPoint.z + 20), Quaternion.Euler(270, -90, 0));//создаем сегменты уровня
 																																																													//size z = 20
 			spawnPoint = new Vector3(block.transform.GetChild(3).position.x, block.transform.GetChild(3).position.y, block.transform.GetChild(3).position.z);//Переносим стартованую точку вперед
 		}
 		if (PlayerPrefs.GetInt("currmap") == 3)
 		{
-			GameObject block = Instantiate(block_Winter[Random.Range(0, block_Winter.Length)] as GameObject, new Vector3(spawnPoint.x, spawnPoint.y, spawnPoint.z + 20), Quaternion.Euler(270, -90, 0));//создаем сегменты уровня
+			GameObject block = Instantiate(block_Winter[Random.Range(0, block_Winter.Length)], new Vector3(spawnPoint.x, spawnPoint.y, spawnPoint.z + 20), Quaternion.Euler(270, -90, 0));//создаем сегменты уровня
 																																																													//size z = 20
 			spawnPoint = new Vector3(block.transform.GetChild(3).position.x, block.transform.GetChild(3).position.y, block.transform.GetChild(3).position.z);//Переносим стартованую точку вперед
 		}
 		if (PlayerPrefs.GetInt("currmap") == 1)
 		{
-			GameObject block = Instantiate(block_Desert[Random.Range(0, block_Desert.Length)] as GameObject, new Vector3(spawnPoint.x, spawnPoint.y, spawnPoint.z + 20), Quaternion.Euler(270, -90, 0));//создаем сегменты уровня
+			GameObject block = Instantiate(block_Desert[Random.Range(0, block_Desert.Length)], new Vector3(spawnPoint.x, spawnPoint.y, spawnPoint.z + 20), Quaternion.Euler(270, -90, 0));//создаем сегменты уровня
 																																																												//size z = 20
 			spawnPoint = new Vector3(block.transform.GetChild(3).position.x, block.transform.GetChild(3).position.y, block.transform.GetChild(3).position.z);//Переносим стартованую точку вперед
 		}
 		if (PlayerPrefs.GetInt("currmap") == 2)
 		{
-			GameObject block = Instantiate(block_Grass[Random.Range(0, block_Grass.Length)] as GameObject, new Vector3(spawnPoint.x, spawnPoint.y, spawnPoint.z + 20), Quaternion.Euler(270, -90, 0));//создаем сегменты уровня
+			GameObject block = Instantiate(block_Grass[Random.Range(0, block_Grass.Length)], new Vector3(spawnPoint.x, spawnPoint.y, spawnPoint.z + 20), Quaternion.Euler(270, -90, 0));//создаем сегменты уровня
 																																																												//size z = 20
 			spawnPoint = new Vector3(block.transform.GetChild(3).position.x, block.transform.GetChild(3).position.y, block.transform.GetChild(3).position.z);//Переносим стартованую точку вперед
 		}
