@@ -1,4 +1,4 @@
-// One test a job of ../shared/JOBS.md, then the rules they rest on; scenes come from the start program.
+// One test for each of the game's jobs, then the rules they rest on; scenes come from the start program.
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
